@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FireBallId : MonoBehaviour {
+
+    public int id;
+
+}
