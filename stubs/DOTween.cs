@@ -1,5 +1,5 @@
-// A small working replacement for DOTween, which is not served here: DOTween.To for floats and
-// DOVirtual.DelayedCall, advanced by the Unity stand-in's frames and dropped when a scene loads.
+// A small working replacement for DOTween, not served here: DOTween.To for floats and DOVirtual.DelayedCall,
+// advanced by the Unity stand-in's frames and dropped when a scene loads.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -23,9 +23,7 @@ namespace DG.Tweening {
         public static void To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) {
             float startValue = 0, elapsed = 0;
             tweens.Add(deltaTime => {
-                if (elapsed == 0) {
-                    startValue = getter();
-                }
+                startValue = elapsed == 0 ? getter() : startValue;
                 elapsed += deltaTime;
                 setter(elapsed >= duration ? endValue : startValue + (endValue - startValue) * elapsed / duration);
                 return elapsed >= duration;
