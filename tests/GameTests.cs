@@ -161,21 +161,23 @@ public class GameTests {
         Assert.Contains("burn=0.05", Run("60 -1 0 0 400 300"));
     }
 
-    [Fact]
-    public void GameOverShowsTheTimeAndRestartShowsTheBest() {
-        PlayerPrefs.SetFloat("timeHigh", 0);
+    // The game-over screen after 12.7 s, with the best time so far.
+    static string GameOver(float best) {
+        PlayerPrefs.SetFloat("timeHigh", best);
         PlayerPrefs.SetFloat("time", 12.7f);
         Scenes.Load(1);
-        Assert.Equal("scene=1 \"You survived 12 seconds\"", Run("1" + Still));
+        return Run("1" + Still);
+    }
+
+    [Fact]
+    public void GameOverShowsTheTimeAndRestartShowsTheBest() {
+        Assert.Equal("scene=1 \"You survived 12 seconds\"", GameOver(0));
         Assert.StartsWith("scene=0 time=0.00 menu=1.00 \"Max score: 12\"", Run("click"));
     }
 
     [Fact]
     public void BestTimeIsKeptOnlyWhenBeaten() {
-        PlayerPrefs.SetFloat("timeHigh", 20);
-        PlayerPrefs.SetFloat("time", 12.7f);
-        Scenes.Load(1);
-        Run("1" + Still);
+        GameOver(20);
         Assert.Equal(20, PlayerPrefs.GetFloat("timeHigh"));
     }
 
