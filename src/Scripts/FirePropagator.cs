@@ -88,7 +88,7 @@ public class FirePropagator : MonoBehaviour {
             }
             if (Random.Range(0, 100) <= oddsToPropage && !propageOcuped[r]) {
                 propageOcuped[r] = true;
-                GameObject newFire = (GameObject)Instantiate(gameObject, transform.position + position * 2f * transform.localScale.x, transform.rotation);
+                GameObject newFire = Instantiate(gameObject, transform.position + position * 2f * transform.localScale.x, transform.rotation);
                 newFire.GetComponent<ParticleSystem>().emissionRate = originalEmission;
                 controller.UpdateFireCount(1);
             }

@@ -134,7 +134,7 @@ public class MainController : MonoBehaviour {
     }
 
     public void UpdateWaterFill() {
-        waterImage.fillAmount = StaticVariables.WaterQuantity / (float)maxWater;
+        waterImage.fillAmount = StaticVariables.WaterQuantity / maxWater;
     }
 
     public Vector3 GetRandomPositionInMap() {

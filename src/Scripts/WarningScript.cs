@@ -30,7 +30,7 @@ public class WarningScript : MonoBehaviour {
         timer += Time.deltaTime;
         if (timer > delayTime) {
             timer = -10000f;
-            rb = ((GameObject)Instantiate(fireBallPrefab, transform.position + Vector3.up * positionFireBall, fireBallPrefab.transform.rotation)).GetComponent<Rigidbody2D>();
+            rb = Instantiate(fireBallPrefab, transform.position + Vector3.up * positionFireBall, fireBallPrefab.transform.rotation).GetComponent<Rigidbody2D>();
             rb.velocity = Vector3.down * speed;
             rb.GetComponent<FireBallId>().id = id;
         }
