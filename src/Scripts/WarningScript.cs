@@ -42,10 +42,9 @@ public class WarningScript : MonoBehaviour {
             explosionSound.Stop();
             explosionSound.Play();
             Camera.main.GetComponent<MainCamera>().ShakeCamera();
-            GameObject fireI = fire;
             DOVirtual.DelayedCall(.3f, () => {
                 GameObject.FindGameObjectWithTag("GameController").GetComponent<MainController>().UpdateFireCount(1);
-                Instantiate(fireI, coll.transform.position, fireI.transform.rotation);
+                Instantiate(fire, coll.transform.position, fire.transform.rotation);
                 Destroy(coll.gameObject);
             });
             Destroy(gameObject);
