@@ -139,7 +139,7 @@ public class MainController : MonoBehaviour {
 
     public Vector3 GetRandomPositionInMap() {
         Vector3 center = transform.position;
-        return new Vector3(Random.Range(center.x - mapSize.x * 0.5f, transform.position.x + mapSize.x * 0.5f), Random.Range(transform.position.y - mapSize.y * 0.5f, transform.position.y + mapSize.y * 0.5f), 0);
+        return new Vector3(Random.Range(center.x - mapSize.x * 0.5f, center.x + mapSize.x * 0.5f), Random.Range(center.y - mapSize.y * 0.5f, center.y + mapSize.y * 0.5f), 0);
     }
 
     public float MaxWater { get { return maxWater; } }
